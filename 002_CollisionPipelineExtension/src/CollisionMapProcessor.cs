@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
-using Microsoft.Xna.Framework.Design;
-using Microsoft.Xna.Framework.Content.Pipeline.Processors;
 using ValleRa.Framework.Collision;
 
 namespace CollisionPipelineExtension

@@ -110,12 +110,14 @@ namespace ValleRa.Framework
 
         #region Translate
         public void Translate(Vector2 value) {
-            // Setting the field directly does not raise Translated.
+            // Raises Translated, so a quad tree refiles the node that moved.
             position += value;
+            onTranslated();
         }
 
         public void Translate(float x, float y) {
             position += new Vector2(x, y);
+            onTranslated();
         }
         #endregion
 
@@ -124,6 +126,7 @@ namespace ValleRa.Framework
             // Keeps the angle within one turn; the C# remainder keeps the sign, so negative turns
             // stay in (-2π, 0], for example -7 becomes about -0.717.
             rotation = (rotation + value)%MathHelper.TwoPi;
+            onRotated();
         }
         #endregion
 
@@ -132,10 +135,12 @@ namespace ValleRa.Framework
             // Scale adds to the size instead of multiplying it, for example (10,10) scaled by
             // (2,2) becomes (12,12).
             size += value;
+            onScaled();
         }
 
         public void Scale(float x, float y) {
             size += new Vector2(x, y);
+            onScaled();
         }
         #endregion
 

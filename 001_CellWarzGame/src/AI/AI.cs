@@ -93,7 +93,7 @@ namespace CellWarzGame.AI {
 
                     enemyDecision.Normalize();
                     decisions.Add(separationForce * 3 * enemyDecision);
-                    if (cell.enemy.invunlerableTime > 0 || cell.enemy.hp == 0) cell.Action = Cell.ActionState.Wander;
+                    if (cell.enemy.invunlerableTime > 0 || cell.enemy.hp < 0) cell.Action = Cell.ActionState.Wander;
                 }                        
                 // Low health overrides any other transition from this state.
                 if (cell.hp <= 1) cell.Action = Cell.ActionState.Flee;
@@ -110,7 +110,7 @@ namespace CellWarzGame.AI {
             } else if (cell.Action == Cell.ActionState.Flee) {
                 // Flee steers directly away from the enemy.
                 enemyDecision *= -1;
-                if (cell.hp > 25 || cell.enemy != null || (cell.enemy != null && cell.enemy.hp < 0) || enemyDecision.Length() > (cell.toFar + cell.toClose) / 2) {
+                if (cell.hp > 25 || cell.enemy == null || (cell.enemy != null && cell.enemy.hp < 0) || enemyDecision.Length() > (cell.toFar + cell.toClose) / 2) {
                     cell.enemy = null;
                     cell.Action = Cell.ActionState.Wander;
                 }

@@ -270,9 +270,8 @@ namespace CellWarzGame.Actors
             }
             if (hp < 0)
             {
-                // This writes the field directly, so the sheet is not switched to the death sheet
-                // here; the Action setter used in CollideWith does switch it.
-                actionState = ActionState.Death;
+                // The Action setter switches to the death sheet, as in CollideWith.
+                Action = ActionState.Death;
             }
             UpdateCellAnimation(gameTime);
         }

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValleRa.Framework.Collision;
 using ValleRa.Framework.Input;
-using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
  
 
@@ -286,9 +285,14 @@ namespace CellWarzGame.Actors
         }
 
         
+        /// <summary>
+        /// A dead virus stays dead, so UpdateMimicState can't take it out of Death before its
+        /// death sheet has played and it is disposed.
+        /// </summary>
         protected override void SetActionState(ActionState actionStateParam)
         {
-            base.SetActionState(actionStateParam);
+            if (actionState != ActionState.Death)
+                base.SetActionState(actionStateParam);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using ValleRa.Framework;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using ValleRa.Framework.Input;
 
@@ -15,7 +16,8 @@ namespace CellWarzGame.Screens
         private Texture2D[] hilites;
         private Texture2D volumeCell, volumeOn, volumeOff;
 
-        private int volumeLevel = 5;
+        // Shared by every menu, so the level shown is the one in force after a round too.
+        private static int volumeLevel = 5;
 
         private double cooldown = .0;
 
@@ -43,6 +45,8 @@ namespace CellWarzGame.Screens
         bool changeSound = false;
 
         public override void Update(GameTime gameTime) {
+            // The game's sounds play at level/8 of full volume.
+            SoundEffect.MasterVolume = volumeLevel / 8f;
             // Input is ignored for the first half second so a press carried over from the previous
             // screen does not select an item.
             if (cooldown < 0.5) {

@@ -149,6 +149,18 @@ namespace CellWarzGame.Screens
         }
 
         /// <summary>
+        /// The removed screen takes its service registration and its cells with it, so the next
+        /// round starts afresh.
+        /// </summary>
+        protected override void onDispose()
+        {
+            Game.Services.RemoveService<IPlayScreenService>();
+            foreach (GameNode node in nodesToUpdate.ToArray())
+                node.Dispose();
+            base.onDispose();
+        }
+
+        /// <summary>
         /// Each explicit implementation forwards to the base Register overload for the same node
         /// type.
         /// </summary>

@@ -24,7 +24,7 @@ namespace ValleRa.Framework.Collections
         public void Register(DrawableGameNode node) {
             node.DrawOrderChanged += node_DrawOrderChanged;
             node.Disposed += node_Disposed;
-            node.EnabledChanged += node_EnabledChanged;
+            node.VisibleChanged += node_VisibleChanged;
             Add(node);
             dirtyFlag = true;
         }
@@ -33,7 +33,7 @@ namespace ValleRa.Framework.Collections
             dirtyFlag = true;
         }
 
-        private void node_EnabledChanged(object sender, EventArgs e) {
+        private void node_VisibleChanged(object sender, EventArgs e) {
             if(((IDrawableItem)sender).Visible) {
                 // Nothing checks for an existing entry here, so the same item can be added to the
                 // list twice.

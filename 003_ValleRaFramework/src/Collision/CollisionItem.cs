@@ -2,8 +2,8 @@ using System;
 
 namespace ValleRa.Framework.Collision {
     /// <summary>
-    /// An ordered pair of nodes. The hash is the same for (a, b) and (b, a), but equality needs the
-    /// same order, so swapped pairs fall in the same bucket yet compare unequal.
+    /// A pair of nodes. The hash and equality are the same for (a, b) and (b, a), so a pair that
+    /// both nodes find is kept once.
     /// </summary>
     public sealed class CollisionItem {
         public CollidableGameNode First;
@@ -23,7 +23,8 @@ namespace ValleRa.Framework.Collision {
         /// Throws if other, or its First or Second, is null.
         /// </summary>
         public bool Equals(CollisionItem other) {
-            return other.First.Equals(First) && other.Second.Equals(Second);
+            return (other.First.Equals(First) && other.Second.Equals(Second)) ||
+                   (other.First.Equals(Second) && other.Second.Equals(First));
         }
 
         public override bool Equals(object obj) {

@@ -56,7 +56,8 @@ namespace ValleRa.Framework.Collision
                     }
                     else if( zoneCollision( nodeToCollideWith, possibleCollision ) ) {
                         collisions.Add( new CollisionItem( nodeToCollideWith, possibleCollision ) );
-                        // Only the candidate side is flagged here.
+                        // Both sides are flagged.
+                        nodeToCollideWith.Collided = true;
                         possibleCollision.Collided = true;
                     }
                 }

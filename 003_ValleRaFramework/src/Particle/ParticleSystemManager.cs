@@ -115,6 +115,9 @@ namespace ValleRa.Framework.Particle
             // plane, with the far plane at 100.
             projection = Matrix.CreatePerspective(pp.BackBufferWidth, pp.BackBufferHeight, 0.1f, 100);
 
+            effectViewParameter.SetValue(view);
+            effectProjectionParameter.SetValue(projection);
+
             #endregion
 
             // A particle older than this is retired on the next Update.
