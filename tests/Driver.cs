@@ -81,7 +81,12 @@ namespace Tests
         /// </summary>
         public List<string> Lines(int first, int last)
         {
-            return Trace.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries)
+            return Lines(Trace, first, last);
+        }
+
+        public static List<string> Lines(StringWriter trace, int first, int last)
+        {
+            return trace.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries)
                 .Select(line => line.Split(' ', 2))
                 .Where(line => int.Parse(line[0]) >= first && int.Parse(line[0]) <= last)
                 .Select(line => line[1]).ToList();
