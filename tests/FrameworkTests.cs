@@ -328,10 +328,9 @@ namespace Tests
         public void ParticlesAreDrawnUntilTheyRetireAndTheRingWraps()
         {
             ParticleSystemManager particles = new ParticleSystemManager(game, 4);
-            particles.Initialize();
+            game.Components.Add(particles);
             for (int i = 0; i < 4; i++)
                 particles.AddParticle(Vector3.Zero, Vector3.UnitY);
-            game.Components.Add(particles);
             Frames(1);
             Assert.Contains("primitives PointList 0 3", Lines(XnaTrace.Frame));
             Assert.Contains("param ViewportHeight 600", Lines(XnaTrace.Frame));
@@ -352,8 +351,7 @@ namespace Tests
         [Fact]
         public void ParticleEffectGetsTheCamera()
         {
-            ParticleSystemManager particles = new ParticleSystemManager(game, 4);
-            particles.Initialize();
+            game.Components.Add(new ParticleSystemManager(game, 4));
             Assert.Contains("param View " + Matrix.CreateLookAt(Vector3.UnitZ * -10, Vector3.Zero, Vector3.UnitY), Lines(XnaTrace.Frame));
             Assert.Contains("param Projection " + Matrix.CreatePerspective(800, 600, 0.1f, 100), Lines(XnaTrace.Frame));
         }

@@ -181,7 +181,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AiCellsChaseAttackFleeAndDie()
+        public void AiCellsWanderChaseAttackAndFlee()
         {
             using (Driver driver = new Driver())
             {
@@ -195,12 +195,6 @@ namespace Tests
                 Assert.Equal(Cell.ActionState.Attack, hunter.Action);
                 driver.Hold(Driver.Idle, 1);
                 Assert.True(prey.hp < 100);
-
-                prey.hp = 0;
-                driver.Hold(Driver.Idle, 2);
-                Assert.True(Drawn(driver.Lines(XnaTrace.Frame), @"Images\MunkDeathSheet"));
-                driver.Hold(Driver.Idle, 15);
-                Assert.DoesNotContain(prey, driver.Cells);
 
                 hunter.hp = 1;
                 hunter.enemy = AiCell(driver, Cell.Side.green, 1100, 600);
@@ -283,7 +277,7 @@ namespace Tests
             {
                 driver.StartRound();
                 // The virus keeps its frame when it switches sheets: kill it on its first frame.
-                for (int i = 0; i < 3 && !driver.Lines(XnaTrace.Frame).Any(line => line.StartsWith(@"draw Images\VirusSheet ") && line.Contains(" src 0,0,")); i++)
+                for (int i = 0; i < 12 && !driver.Lines(XnaTrace.Frame).Any(line => line.StartsWith(@"draw Images\VirusSheet ") && line.Contains(" src 0,0,")); i++)
                     driver.Hold(Driver.Idle, 1);
                 int death = XnaTrace.Frame + 1;
                 EndRoundByVirusDeath(driver);

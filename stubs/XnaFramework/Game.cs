@@ -2,6 +2,7 @@
 // components and services, and the trace of what each frame does.
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using Microsoft.Xna.Framework.Content;
@@ -124,6 +125,26 @@ namespace Microsoft.Xna.Framework
         }
     }
 
+    public class GameComponentCollection : Collection<GameComponent>
+    {
+        private Game game;
+
+        internal GameComponentCollection(Game game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>
+        /// A component added to a game that has been initialized is initialized at once.
+        /// </summary>
+        protected override void InsertItem(int index, GameComponent item)
+        {
+            base.InsertItem(index, item);
+            if (game.initialized)
+                item.Initialize();
+        }
+    }
+
     public class GraphicsDeviceManager
     {
         private GraphicsDevice graphicsDevice;
@@ -158,20 +179,21 @@ namespace Microsoft.Xna.Framework
     {
         internal GraphicsDeviceManager graphicsDeviceManager;
         private GameServiceContainer services = new GameServiceContainer();
-        private List<GameComponent> components = new List<GameComponent>();
+        private GameComponentCollection components;
         private ContentManager content;
         private GameTime frameTime = new GameTime(TimeSpan.FromTicks(166667));
-        private bool initialized;
+        internal bool initialized;
         private bool exitRequested;
 
         public Game()
         {
+            components = new GameComponentCollection(this);
             content = new ContentManager(services);
             XnaTrace.Frame = 0;
         }
 
         public GameServiceContainer Services { get { return services; } }
-        public List<GameComponent> Components { get { return components; } }
+        public GameComponentCollection Components { get { return components; } }
         public ContentManager Content { get { return content; } }
         public bool ExitRequested { get { return exitRequested; } }
 
