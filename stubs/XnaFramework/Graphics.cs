@@ -14,7 +14,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum PrimitiveType { PointList }
     public enum BlendFunction { Add }
     public enum CompareFunction { Greater }
-    public enum SetDataOptions { None, NoOverwrite }
+    public enum SetDataOptions { NoOverwrite }
     public enum VertexElementFormat { Single, Vector3, Color }
     public enum VertexElementMethod { Default }
     public enum VertexElementUsage { Position, Normal, Color, TextureCoordinate }
@@ -276,8 +276,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             this.name = name;
         }
-
-        public string Name { get { return name; } }
 
         public void SetValue(float value)
         {
