@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using CellWarzGame.Actors;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -147,6 +148,23 @@ namespace Tests
                 virus.hp = 1e6f;
                 Cell tail = driver.Cells.Single(c => c.controler == Cell.Controler.Tail && c.enemy == virus);
 
+                // Each side of a contact takes one hit point off the other cell; a kill plays a
+                // sound.
+                driver.Hold(Driver.Stick(0, 0, 1), 1);
+                Vector2 front = Vector2.Transform(new Vector2(75, 0), virus.World);
+                Cell victim = AiCell(driver, Cell.Side.red, front.X, front.Y);
+                victim.hp = 10;
+                driver.Hold(Driver.Stick(0, 0, 1), 1);
+                Assert.Equal(8, victim.hp);
+                victim.hp = -1;
+                driver.Hold(Driver.Stick(0, 0, 1), 1);
+                Assert.Equal(Cell.ActionState.Death, victim.Action);
+                Assert.Contains(driver.Lines(XnaTrace.Frame), line => Regex.IsMatch(line, @"^sound Sounds\\(burp|piggy|pop|slap|Death[12]) "));
+
+                // From rotation 0, a stick down and right (π/4) turns the virus π/4/16 the short
+                // way.
+                driver.Hold(Driver.Stick(1, -1), 1);
+                Assert.Equal(System.Math.PI / 64, virus.Rotation, 4);
                 driver.Hold(Driver.Stick(0, 1), 30);
                 Assert.True(virus.Position.Y < 299);
                 Assert.True(virus.Rotation != 0);
@@ -196,11 +214,18 @@ namespace Tests
                 driver.Hold(Driver.Idle, 1);
                 Assert.True(prey.hp < 100);
 
+                prey.Dispose();
                 hunter.hp = 1;
                 hunter.enemy = AiCell(driver, Cell.Side.green, 1100, 600);
                 hunter.Action = Cell.ActionState.Chase;
                 driver.Hold(Driver.Idle, 1);
                 Assert.Equal(Cell.ActionState.Flee, hunter.Action);
+
+                Cell chaser = AiCell(driver, Cell.Side.red, 50, 50);
+                chaser.enemy = AiCell(driver, Cell.Side.blue, 1200, 700);
+                chaser.Action = Cell.ActionState.Chase;
+                driver.Hold(Driver.Idle, 1);
+                Assert.Equal(Cell.ActionState.Wander, chaser.Action);
 
                 Cell wanderer = AiCell(driver, Cell.Side.yellow, 900, 650);
                 for (int i = 0; i < 100 && wanderer.Action == Cell.ActionState.Wander; i++)

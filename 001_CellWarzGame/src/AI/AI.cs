@@ -100,12 +100,12 @@ namespace CellWarzGame.AI {
             } else if (cell.Action == Cell.ActionState.Chase) {
                 if (cell.enemy != null || (cell.enemy != null && cell.enemy.hp < 0)) {
                     if (enemyDecision.Length() < attackDistance) cell.Action = Cell.ActionState.Attack;
+                    if (enemyDecision.Length() > wanderDistance) cell.Action = Cell.ActionState.Wander;
 
                     enemyDecision.Normalize();
                     decisions.Add(separationForce * enemyDecision);
                     if (cell.enemy.side == cell.side) cell.Action = Cell.ActionState.Wander;
                 } else cell.Action = Cell.ActionState.Wander;
-                if (enemyDecision.Length() > wanderDistance) cell.Action = Cell.ActionState.Wander;
                 if (cell.hp <= 1) cell.Action = Cell.ActionState.Flee;
             } else if (cell.Action == Cell.ActionState.Flee) {
                 // Flee steers directly away from the enemy.
@@ -173,6 +173,9 @@ namespace CellWarzGame.AI {
             } else {
                 if (a < b) {
                     a += (float)Math.PI + (float)Math.PI;
+                    sign = -1.0f;
+                } else {
+                    b += (float)Math.PI + (float)Math.PI;
                     sign = -1.0f;
                 }
                 return (a - b) * sign;

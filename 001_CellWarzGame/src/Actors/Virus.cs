@@ -296,12 +296,11 @@ namespace CellWarzGame.Actors
         }
 
         /// <summary>
-        /// Same two-way contact damage as the base, which also runs first. A kill sound plays only
-        /// on the first transition of the other cell into Death.
+        /// Same two-way contact damage as the base, in place of it. A kill sound plays only on the
+        /// first transition of the other cell into Death.
         /// </summary>
         public override void CollideWith(CollidableGameNode other)
         {
-            base.CollideWith(other);
             if (other is Cell)
             {
                 Cell otherCell = (Cell)other;
