@@ -26,6 +26,10 @@ namespace Tests
             for (int y = 0; y < 3; y++)
                 for (int x = 0; x < 5; x++)
                     Assert.Equal(bitmap.GetPixel(x, y), map.GetPixel(x, y));
+
+            map.MapBounds.Add(new Rectangle(2, 1, 3, 2));
+            map.CurrentMap = 1;
+            Assert.Equal(bitmap.GetPixel(4, 2), map.GetPixel(2, 1));
         }
     }
 }

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ValleRa.Framework;
+using ValleRa.Framework.Collections;
 using ValleRa.Framework.Collision;
 using ValleRa.Framework.Input;
 using ValleRa.Framework.Particle;
@@ -198,6 +199,24 @@ namespace Tests
             second.Dispose();
             Frames(1);
             Assert.Equal(new[] { "update screen", "update first", "draw screen", "draw first" }, TakeLog());
+
+            UpdateList list = new UpdateList();
+            GameTime time = new GameTime(TimeSpan.Zero);
+            Node late = new Node(this, "late", 0, 0);
+            late.Enabled = false;
+            list.Register(late);
+            list.Update(time);
+            Assert.Empty(TakeLog());
+            late.Enabled = true;
+            list.Update(time);
+            Assert.Equal(new[] { "update late" }, TakeLog());
+            late.Enabled = false;
+            late.Enabled = true;
+            list.UnRegister(late);
+            late.Enabled = false;
+            late.Enabled = true;
+            list.Update(time);
+            Assert.Empty(TakeLog());
         }
 
         [Fact]
@@ -217,6 +236,15 @@ namespace Tests
             node.Visible = true;
             Frames(1);
             Assert.Single(TakeLog(), line => line == "draw node");
+
+            Node hidden = new Node(this, "hidden", 0, 0);
+            hidden.Visible = false;
+            screen.Register(hidden);
+            Frames(1);
+            Assert.DoesNotContain("draw hidden", TakeLog());
+            hidden.Visible = true;
+            Frames(1);
+            Assert.Single(TakeLog(), line => line == "draw hidden");
         }
 
         [Fact]
@@ -226,6 +254,7 @@ namespace Tests
             Body left = new Body(screen, 100, 100, 20);
             Body right = new Body(screen, 130, 100, 20);
             Body apart = new Body(screen, 200, 100, 20);
+            screen.Register(new CollidableGameNode(game, new Vector2(200, 100), 0, Vector2.One));
             Frames(1);
             Assert.True(left.Collided);
             Assert.True(right.Collided);

@@ -34,6 +34,7 @@ namespace CollisionPipelineExtension
             // Create a CollisionMap and fill out all required fields.
             var c = new CollisionMap();
             c.Pixels = colors;
+            c.SheetWidth = width;
             // One rectangle covering the whole image, starting at the origin, is added as the
             // map's bounds.
             c.MapBounds.Add(new Rectangle(0, 0, width, height));

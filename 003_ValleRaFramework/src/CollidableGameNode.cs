@@ -57,7 +57,10 @@ namespace ValleRa.Framework
 
         public CollidableGameNode( Game game, Vector2 position, float rotation, Vector2 size) : 
             base( game, position, rotation, size ) {
-                bounds = null;
+                // A unit rect, which World scales to the node's size, and no zones, until a
+                // subclass gives its own.
+                bounds = new BoundingRect( 0.5f, 0.5f );
+                attackZones = new BoundingCircle[0];
         }
 
         #endregion

@@ -25,7 +25,8 @@ namespace ValleRa.Framework.Collections
             node.DrawOrderChanged += node_DrawOrderChanged;
             node.Disposed += node_Disposed;
             node.VisibleChanged += node_VisibleChanged;
-            Add(node);
+            // Only a visible node is listed, so a node that turns visible is not in the list yet.
+            if (node.Visible) Add(node);
             dirtyFlag = true;
         }
 
@@ -35,8 +36,6 @@ namespace ValleRa.Framework.Collections
 
         private void node_VisibleChanged(object sender, EventArgs e) {
             if(((IDrawableItem)sender).Visible) {
-                // Nothing checks for an existing entry here, so the same item can be added to the
-                // list twice.
                 Add((IDrawableItem)sender);
                 dirtyFlag = true;
             }

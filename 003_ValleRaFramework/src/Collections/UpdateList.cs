@@ -27,13 +27,18 @@ namespace ValleRa.Framework.Collections
             node.Disposed += node_Disposed;
             node.EnabledChanged += node_EnabledChanged;
             // Being a set, registering the same node twice before the next Update adds it to the
-            // queue only once.
-            addList.Add(node);
+            // queue only once. A disabled node is queued when it is enabled.
+            if (node.Enabled) addList.Add(node);
             dirtyFlag = true;
         }
 
         public void UnRegister(GameNode node) {
-            // Removal is queued rather than done here, so it takes effect on the next Update.
+            // Removal is queued rather than done here, so it takes effect on the next Update. The
+            // handlers go with it, so a later change can't bring the node back.
+            node.UpdateOrderChanged -= node_UpdateOrderChanged;
+            node.Disposed -= node_Disposed;
+            node.EnabledChanged -= node_EnabledChanged;
+            addList.Remove(node);
             cullList.Add(node);
         }
 
