@@ -83,9 +83,8 @@ namespace ValleRa.Framework.Particle
         #region LoadContent
 
         /// <summary>
-        /// The 32-byte vertex stride used here must match the stride used in Draw and
-        /// AddNewParticlesToVertexBuffer. The buffer size is the stride times the ring length, so
-        /// 1000 particles take 32000 bytes.
+        /// The buffer size is the vertex stride, ParticleVertex.SizeInBytes, times the ring length,
+        /// so 1000 particles take 32000 bytes.
         /// </summary>
         protected override void LoadContent()
         {
@@ -98,7 +97,7 @@ namespace ValleRa.Framework.Particle
             vertexDeclaration = new VertexDeclaration(GraphicsDevice, ParticleVertex.VertexElements);
 
             //Layout of a particle
-            int size = 32 * particles.Length;
+            int size = ParticleVertex.SizeInBytes * particles.Length;
 
             // Create vertex buffer
             vertexBuffer = new DynamicVertexBuffer(GraphicsDevice, size, BufferUsage.WriteOnly | BufferUsage.Points);
@@ -247,8 +246,7 @@ namespace ValleRa.Framework.Particle
                 effectTimeParameter.SetValue(currentTime);
 
                 // Set the vertex buffer as the source of the particle points. The shader uses point sprites which mean it will expand these 1 pixel size images to ones of greater size.
-                device.Vertices[0].SetSource(vertexBuffer, 0, 32);
-                // The stride of 32 passed to SetSource must match the buffer layout.
+                device.Vertices[0].SetSource(vertexBuffer, 0, ParticleVertex.SizeInBytes);
                 device.VertexDeclaration = vertexDeclaration;
 
                 // Start up shader
@@ -297,29 +295,27 @@ namespace ValleRa.Framework.Particle
         /// </summary>
         private void AddNewParticlesToVertexBuffer() {
             // Offsets are in bytes, so slot 10 starts at byte 320.
-            int size = 32;
-
                        
             // This branch handles a new run that doesn't wrap. Equal indices never reach here,
             // because Draw checks for them first.
             if( firstNewParticle < firstFreeParticle ) {
                 // Copy batch of new particles into buffer, starting at firstNewIndex(position within buffer).
                 
-                vertexBuffer.SetData( firstNewParticle * size,              // Offset to where data will be written. Keep in mind that this is specified in bytes, not element count.
+                vertexBuffer.SetData( firstNewParticle * ParticleVertex.SizeInBytes,              // Offset to where data will be written. Keep in mind that this is specified in bytes, not element count.
                                             particles,                      // Source Array
                                             firstNewParticle,               // The index of the element in array to start copying from.
                                             firstFreeParticle - firstNewParticle, // Amonut of elements to copy (how many new particles)
-                                            size,                           // Size of a particle (vertex strid). 
+                                            ParticleVertex.SizeInBytes,     // Size of a particle (vertex strid). 
                                             SetDataOptions.NoOverwrite );   // Flags how to deal if we write over data being used by the graphics card.
             }
             else { // We have to wrap around
 
                 // Copy batch of new particles into the end of the buffer.
-                vertexBuffer.SetData(   firstNewParticle * size,
+                vertexBuffer.SetData(   firstNewParticle * ParticleVertex.SizeInBytes,
                                             particles,
                                             firstNewParticle,
                                             particles.Length - firstNewParticle,
-                                            size,
+                                            ParticleVertex.SizeInBytes,
                                             SetDataOptions.NoOverwrite );
 
                 // If there are any particles at start of array, copy them after the wrap around.
@@ -329,7 +325,7 @@ namespace ValleRa.Framework.Particle
                                                 particles, 
                                                 0, 
                                                 firstFreeParticle,
-                                                size,
+                                                ParticleVertex.SizeInBytes,
                                                 SetDataOptions.NoOverwrite );
                 }
             }
