@@ -119,7 +119,7 @@ namespace CellWarzGame.Actors
             // X+Y get the same starting angle and the same flee flicker pattern.
             rand = new Random((int)(position.X + position.Y));
             // random direction vector
-            angle = (float)rand.NextDouble() * (float)Math.PI * 2.0f; ;
+            angle = (float)rand.NextDouble() * (float)Math.PI * 2.0f;
             side = _side;
             controler = _controler;
             cellType = _cellType;

@@ -63,12 +63,9 @@ namespace CellWarzGame.Actors {
 
 
         public void ApplyForce(Vector2 dir, float force) {
-            float dirAngle = (float)Math.Atan2(directionalForce.Y, directionalForce.X);
-
             float nextAngle = (float)Math.Atan2(dir.Y, dir.X);
 
-            // Adds force along the unit direction of dir regardless of its length; dirAngle is not
-            // used in the result.
+            // Adds force along the unit direction of dir regardless of its length.
             directionalForce.X += force * (float)Math.Cos(nextAngle);
             directionalForce.Y += force * (float)Math.Sin(nextAngle);
         }

@@ -338,7 +338,6 @@ namespace CellWarzGame.Actors
         /// </summary>
         public void ApplyForce(Vector2 dir, float force)
         {
-            float curAngle = (float)Math.Atan2(directionalForce.Y, directionalForce.X);
             float addAngle = (float)Math.Atan2(dir.Y, dir.X);
             directionalForce.X += force * (float)Math.Cos(addAngle);
             directionalForce.Y += force * (float)Math.Sin(addAngle);

@@ -125,7 +125,7 @@ namespace CellWarzGame.Screens
                 null,
                 Color.White,
                 0.0f,
-                new Vector2((float)(backdrop.Width / 2), (float)(backdrop.Height / 2)),
+                new Vector2(backdrop.Width / 2, backdrop.Height / 2),
                 1.0f,
                 SpriteEffects.None,
                 0);

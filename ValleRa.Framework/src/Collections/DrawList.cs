@@ -51,9 +51,9 @@ namespace ValleRa.Framework.Collections
             if (dirtyFlag) {
                 // OrderBy is a stable sort, so items with equal DrawOrder keep their current
                 // relative order across sorts.
-                IDrawableItem[] best = this.OrderBy(IDrawableItem => IDrawableItem.DrawOrder).ToArray();
+                IDrawableItem[] sorted = this.OrderBy(drawable => drawable.DrawOrder).ToArray();
                 Clear();
-                AddRange(best);
+                AddRange(sorted);
                 dirtyFlag = false;
             }
 

@@ -60,18 +60,15 @@ namespace ValleRa.Framework.Collections
         }
 
         public void Update(GameTime gameTime) {
-            IUpdateableItem item;
             // Removals run before additions, so an item present in both queues in the same frame
             // ends up added.
-            foreach(IUpdateableItem remover in cullList) {
-                item = remover;
+            foreach(IUpdateableItem item in cullList) {
                 Remove(item);
             }
             cullList.Clear();
 
             // Add new items.
-            foreach (IUpdateableItem importer in addList) {
-                item = importer;
+            foreach (IUpdateableItem item in addList) {
                 Add(item);
             }
             addList.Clear();
@@ -85,8 +82,7 @@ namespace ValleRa.Framework.Collections
             }
 
             // Update updatable items
-            foreach (IUpdateableItem updatable in this) {
-                item = updatable;
+            foreach (IUpdateableItem item in this) {
                 item.Update(gameTime);
             }
         }
