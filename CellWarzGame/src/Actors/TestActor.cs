@@ -41,7 +41,7 @@ namespace CellWarzGame.Actors {
 
 
         public override void Update(GameTime gameTime) {
-            Vector2 Dir = GamePadManager.GetThumbstick(Microsoft.Xna.Framework.PlayerIndex.One, GamePadThumbSticks.Left);
+            Vector2 Dir = GamePadManager.GetThumbstick(PlayerIndex.One, GamePadThumbSticks.Left);
 
             if (Dir.Y != 0) {
                 ApplyForce(new Vector2(0, Dir.Y), MoveForce);

@@ -52,7 +52,7 @@ namespace CellWarzGame.Screens
             if (cooldown < 0.5) {
                 cooldown += gameTime.ElapsedGameTime.TotalSeconds;
             } else if (changeSound) {
-                if (GamePadManager.IsButtonPressed(Microsoft.Xna.Framework.PlayerIndex.One, GamePadButtons.A) || GamePadManager.IsButtonPressed(Microsoft.Xna.Framework.PlayerIndex.One, GamePadButtons.Start)) {
+                if (GamePadManager.IsButtonPressed(PlayerIndex.One, GamePadButtons.A) || GamePadManager.IsButtonPressed(PlayerIndex.One, GamePadButtons.Start)) {
                     changeSound = false;
                     // Leaving the volume panel sets a 0.4 s wait so the same press cannot reopen
                     // it.
@@ -61,7 +61,7 @@ namespace CellWarzGame.Screens
                     // Input is read only once the timer is below 0.1 s, which limits how fast a
                     // held stick repeats.
                     if (selectTimer < 0.1) {
-                        Vector2 Dir = GamePadManager.GetThumbstick(Microsoft.Xna.Framework.PlayerIndex.One, GamePadThumbSticks.Left);
+                        Vector2 Dir = GamePadManager.GetThumbstick(PlayerIndex.One, GamePadThumbSticks.Left);
                         if (Dir.Y > 0.1) {
                             if (volumeLevel < 8) {
                                 volumeLevel ++;
@@ -80,7 +80,7 @@ namespace CellWarzGame.Screens
                     // The timer is reset on every pass below 0.1 s, even with no input, so buttons
                     // are only polled about every 0.3 s.
                     selectTimer = selectCooldown.TotalSeconds * 1.5;
-                    Vector2 Dir = GamePadManager.GetThumbstick(Microsoft.Xna.Framework.PlayerIndex.One, GamePadThumbSticks.Left);
+                    Vector2 Dir = GamePadManager.GetThumbstick(PlayerIndex.One, GamePadThumbSticks.Left);
                     if (Dir.Y > 0.1) {
                         // Stick up moves to the previous item; both directions wrap around the
                         // four items.
@@ -98,7 +98,7 @@ namespace CellWarzGame.Screens
                             case 0: //"Story mode"
                                 // IsButtonDown is a held check here, unlike the press check in the
                                 // volume panel.
-                                if (GamePadManager.IsButtonDown(Microsoft.Xna.Framework.PlayerIndex.One, GamePadButtons.A) || GamePadManager.IsButtonDown(Microsoft.Xna.Framework.PlayerIndex.One, GamePadButtons.Start)) {
+                                if (GamePadManager.IsButtonDown(PlayerIndex.One, GamePadButtons.A) || GamePadManager.IsButtonDown(PlayerIndex.One, GamePadButtons.Start)) {
                                     // select story mode
 
                                     new TestScreen(base.Game);
@@ -109,7 +109,7 @@ namespace CellWarzGame.Screens
                                 break;
 
                             case 1: //"Change sound level"
-                                if (GamePadManager.IsButtonDown(Microsoft.Xna.Framework.PlayerIndex.One, GamePadButtons.A) || GamePadManager.IsButtonDown(Microsoft.Xna.Framework.PlayerIndex.One, GamePadButtons.Start)) {
+                                if (GamePadManager.IsButtonDown(PlayerIndex.One, GamePadButtons.A) || GamePadManager.IsButtonDown(PlayerIndex.One, GamePadButtons.Start)) {
                                     // change sound level
                                     changeSound = true;
                                 }
@@ -119,7 +119,7 @@ namespace CellWarzGame.Screens
                                 break;
 
                             case 3: //"Exit Game"
-                                if (GamePadManager.IsButtonDown(Microsoft.Xna.Framework.PlayerIndex.One, GamePadButtons.A) || GamePadManager.IsButtonDown(Microsoft.Xna.Framework.PlayerIndex.One, GamePadButtons.Start)) {
+                                if (GamePadManager.IsButtonDown(PlayerIndex.One, GamePadButtons.A) || GamePadManager.IsButtonDown(PlayerIndex.One, GamePadButtons.Start)) {
                                     // quit game
                                     this.Game.Exit();
                                 }
