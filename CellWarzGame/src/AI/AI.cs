@@ -172,10 +172,10 @@ namespace CellWarzGame.AI {
                 return b - a;
             } else {
                 if (a < b) {
-                    a += (float)Math.PI + (float)Math.PI;
+                    a += MathHelper.TwoPi;
                     sign = -1.0f;
                 } else {
-                    b += (float)Math.PI + (float)Math.PI;
+                    b += MathHelper.TwoPi;
                     sign = -1.0f;
                 }
                 return (a - b) * sign;
