@@ -294,8 +294,6 @@ namespace ValleRa.Framework.Particle
         /// Copies any new particles the vertex buffer
         /// </summary>
         private void AddNewParticlesToVertexBuffer() {
-            // Offsets are in bytes, so slot 10 starts at byte 320.
-                       
             // This branch handles a new run that doesn't wrap. Equal indices never reach here,
             // because Draw checks for them first.
             if( firstNewParticle < firstFreeParticle ) {
